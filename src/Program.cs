@@ -37,7 +37,7 @@ namespace ConsoleApplicationBest
                 int eX, eY, oldX, oldY;
                 // The grids are indexed [x, y], and every later bounds check relies on width and
                 // height from this call.
-                LoadFile("Levels/level" + level + ".txt", out width, out height, out grid, out boxGrid, out teleGrid, out pX, out pY, out facingRight, out eX, out eY);
+                LoadFile("Levels/Level" + level + ".txt", out width, out height, out grid, out boxGrid, out teleGrid, out pX, out pY, out facingRight, out eX, out eY);
                 // The first frame must draw every cell. Later frames draw only the cells queued
                 // here, so any cell that changes and is not queued keeps its old glyph on screen.
                 List<Point> updatePoints = new List<Point>();
