@@ -10,6 +10,7 @@ namespace ConsoleApplicationBest.Tests
     class Game : IDisposable
     {
         private readonly string socket = "cab-" + Guid.NewGuid().ToString("N");
+        private readonly string socketPath;
         private string tempFolder;
         private int exitCode;
 
@@ -18,6 +19,8 @@ namespace ConsoleApplicationBest.Tests
         {
             string dll = Path.Combine(AppContext.BaseDirectory, "ConsoleApplicationBest.dll");
             Tmux("new-session", "-d", "-x", "80", "-y", "24", "-c", folder, "dotnet '" + dll + "'");
+            // tmux leaves its socket file behind when the server ends, so Dispose deletes it.
+            socketPath = Tmux("display-message", "-p", "#{socket_path}").Trim();
         }
 
         // Starts the game in a new temp folder holding the given levels as Levels/Level1.txt, Level2.txt, ...
@@ -93,6 +96,7 @@ namespace ConsoleApplicationBest.Tests
         public void Dispose()
         {
             Tmux("kill-server");
+            File.Delete(socketPath);
             if (tempFolder != null)
             {
                 Directory.Delete(tempFolder, true);
@@ -122,6 +126,8 @@ namespace ConsoleApplicationBest.Tests
             {
                 info.ArgumentList.Add(arg);
             }
+            // The game leaves no diagnostic pipes in the temp folder when killed.
+            info.Environment["DOTNET_EnableDiagnostics"] = "0";
             info.RedirectStandardOutput = true;
             info.RedirectStandardError = true;
             using (Process process = Process.Start(info))
