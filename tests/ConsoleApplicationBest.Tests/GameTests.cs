@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Xunit;
 
 namespace ConsoleApplicationBest.Tests
@@ -6,6 +8,27 @@ namespace ConsoleApplicationBest.Tests
     {
         private const string Door1 = "5,3\n11111\n13051\n11111\n";
         private const string Door2 = "4,3\n1111\n1351\n1111\n";
+
+        // One solution a shipped level, in the moves that Game.Play types.
+        private static readonly string[] Solutions = new string[]
+        {
+            "RRRRR",
+            "RRRURR",
+            "LLLLLL",
+            "RDRRRDUUR",
+            "DRRRDRURRR",
+            "DRRUDLLLLDRRRUDUUR",
+            "RDRRRURDUUR",
+            "LUDRRRRDUUR",
+            "DRRDLLLDRRRRURDUUR",
+            "RRR",
+            "RRRR",
+            "DRDRUR",
+            "LRDRRDLLLLUUL",
+            "DRDLLDRRDRU",
+            "RDRRDLLDRRRRDLDRUDUUR",
+            "DRDLLLDRDLLDRRDRU"
+        };
 
         [Fact]
         public void StartShowsIntroThenDrawsLevelOneFromItsFile()
@@ -158,6 +181,19 @@ namespace ConsoleApplicationBest.Tests
                 "█     █ ☼ ☼█",
                 "█☼    █ < ▒█",
                 "████☼███████");
+        }
+
+        [Fact]
+        public void TheShippedLevelsCanBePlayedToTheEnd()
+        {
+            // The game is started from src/, as the README says.
+            using Game game = new Game(Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../src")));
+            game.Begin();
+            for (int i = 0; i < Solutions.Length; i++)
+            {
+                game.Play(Solutions[i]);
+                game.Expect(i + 1 < Solutions.Length ? "Level " + (i + 2) + "   Pass:" : "There are no more levels");
+            }
         }
     }
 }
