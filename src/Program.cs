@@ -407,12 +407,12 @@ namespace ConsoleApplicationBest
                                         {
                                             if (!CheckPlace(grid, boxGrid, x, y))
                                             {
-                                                // A carried crate is set down on the teleporter cell
-                                                // the player leaves.
+                                                // A carried crate goes along, to the cell above the
+                                                // player's new place.
                                                 if (holding)
                                                 {
                                                     boxGrid[pX, pY - 1] = false;
-                                                    boxGrid[pX, pY] = true;
+                                                    boxGrid[x, y - 1] = true;
                                                 }
                                                 pX = x;
                                                 pY = y;

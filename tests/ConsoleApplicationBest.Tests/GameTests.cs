@@ -184,6 +184,32 @@ namespace ConsoleApplicationBest.Tests
         }
 
         [Fact]
+        public void TeleporterTakesACarriedCrateAlongAndLeavesNoneBehind()
+        {
+            using Game game = Game.WithLevels("""
+                14,8
+                11111111111111
+                10000000000001
+                10000000000001
+                13020600005001
+                11111111111161
+                11111111111101
+                11111111111101
+                11111111111111
+                """);
+            game.Begin();
+            // Help redraws the whole map, so a crate left on the teleporter would show.
+            game.Play("RDRRRh");
+            game.Expect("Help menu");
+            game.Send("Enter");
+            game.ExpectRows(
+                "█    ☼    @  █",
+                "████████████☼█",
+                "████████████▒█",
+                "████████████>█");
+        }
+
+        [Fact]
         public void TheShippedLevelsCanBePlayedToTheEnd()
         {
             // The game is started from src/, as the README says.
