@@ -56,8 +56,8 @@ namespace ConsoleApplicationBest
                     Console.ForegroundColor = ConsoleColor.White;
                     Console.SetCursorPosition(0, 0);
                     // Passwords is indexed by level number, so entry 0 is a placeholder and level
-                    // 1 uses Passwords[1].
-                    Console.WriteLine("Level {0}   Pass:{1}   [p] = password   [r] = restart", level, Passwords[level]);
+                    // 1 uses Passwords[1]. A level past the list shows no password.
+                    Console.WriteLine("Level {0}   Pass:{1}   [p] = password   [r] = restart", level, Passwords.ElementAtOrDefault(level));
                     // For each queued cell with a crate directly to its right, that right-hand
                     // cell is queued too. Inserting at index 0 shifts the current item to i+1, so
                     // i++ keeps the scan from seeing the same item twice. Inserted cells are not
@@ -254,20 +254,23 @@ namespace ConsoleApplicationBest
                             // Dropping is only tried when the cell in front is inside the map.
                             if ((pX > 0 || facingRight) && (pX < width - 1 || !facingRight))
                             {
-                                // The crate can be put down only if at least one of the two front
-                                // cells, at foot level or at crate level, is free.
-                                if (!CheckPlace(grid, boxGrid, pX + offX, pY) || !CheckPlace(grid, boxGrid, pX + offX, pY - 1))
+                                // The crate can be put down only if the front cell at crate level
+                                // is free, so it never passes through a wall or another crate.
+                                if (!CheckPlace(grid, boxGrid, pX + offX, pY - 1))
                                 {
                                     // The crate starts beside the player at carrying height and
                                     // then falls.
                                     int blockX = pX + offX;
                                     int blockY = pY - 1;
+                                    // A crate teleports once a drop, as the player does once a
+                                    // turn, so stacked teleporters cannot send it round forever.
+                                    bool teleported = false;
                                     //dropping crate
                                     while (blockY < height - 1 && !CheckPlace(grid, boxGrid, blockX, blockY + 1))
                                     {
                                         blockY++;
                                         //check for teleport block
-                                        if(teleGrid[blockX, blockY] != 0)
+                                        if(!teleported && teleGrid[blockX, blockY] != 0)
                                         {
                                             int teleNum = teleGrid[blockX, blockY];
                                             for (int x = 0; x < width; x++)
@@ -283,6 +286,7 @@ namespace ConsoleApplicationBest
                                                             {
                                                                 blockX = x;
                                                                 blockY = y;
+                                                                teleported = true;
                                                                 exitLoop = true;
                                                                 break;
                                                             }
@@ -395,6 +399,7 @@ namespace ConsoleApplicationBest
                         {
                             // The target is found the same way as for crates: the first free
                             // same-colour cell by column, then by row, excluding the current one.
+                            // A carried crate needs the cell above that one free as well.
                             int teleNum = teleGrid[pX, pY];
                             for (int x = 0; x < width; x++)
                             {
@@ -405,7 +410,7 @@ namespace ConsoleApplicationBest
                                     {
                                         if (x != pX || y != pY)
                                         {
-                                            if (!CheckPlace(grid, boxGrid, x, y))
+                                            if (!CheckPlace(grid, boxGrid, x, y) && !(holding && CheckPlace(grid, boxGrid, x, y - 1)))
                                             {
                                                 // A carried crate goes along, to the cell above the
                                                 // player's new place.

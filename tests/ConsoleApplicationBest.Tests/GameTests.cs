@@ -107,16 +107,29 @@ namespace ConsoleApplicationBest.Tests
                 "█▒       >█  █",
                 "█▒      ███ @█",
                 "████▒█████████");
+            // A wall in front at carrying height keeps the crate in the player's hands.
+            using Game walled = Game.WithLevels("7,4\n1111111\n1001001\n1320051\n1111111\n");
+            walled.Begin();
+            walled.Play("DRD");
+            walled.ExpectRows("█ ▒█  █", "█ >  @█");
         }
 
         [Fact]
         public void DoorLoadsTheNextLevelAndTheLastOneEnds()
         {
-            using Game game = Game.WithLevels(Door1, Door2);
+            // A level past the sixteen that have passwords is played too.
+            string[] levels = new string[17];
+            Array.Fill(levels, Door1);
+            levels[1] = Door2;
+            levels[16] = Door2;
+            using Game game = Game.WithLevels(levels);
             game.Begin();
             game.Play("RR");
             game.Expect("Level 2   Pass:FnPR");
             game.ExpectRows("████", "█>@█", "████");
+            game.Send("p", "Frog", "Enter");
+            game.Play("RR");
+            game.Expect("Level 17   Pass:   [p]");
             game.Play("R");
             game.Expect("There are no more levels");
             game.Send("Enter");
@@ -181,6 +194,11 @@ namespace ConsoleApplicationBest.Tests
                 "█     █ ☼ ☼█",
                 "█☼    █ < ▒█",
                 "████☼███████");
+            // A crate that falls onto the lower of two stacked teleporters comes out above and rests on it.
+            using Game stacked = Game.WithLevels("5,7\n11111\n10071\n10251\n11301\n11101\n11171\n11111\n");
+            stacked.Begin();
+            stacked.Play("D");
+            stacked.ExpectRows("██> █", "███ █", "███▒█");
         }
 
         [Fact]
@@ -193,19 +211,20 @@ namespace ConsoleApplicationBest.Tests
                 10000000000001
                 13020600005001
                 11111111111161
-                11111111111101
+                11611111111101
                 11111111111101
                 11111111111111
                 """);
             game.Begin();
-            // Help redraws the whole map, so a crate left on the teleporter would show.
+            // Help redraws the whole map, so a crate left on the teleporter would show. The walled-in
+            // teleporter has no room above it for the crate, so it is passed over.
             game.Play("RDRRRh");
             game.Expect("Help menu");
             game.Send("Enter");
             game.ExpectRows(
                 "█    ☼    @  █",
                 "████████████☼█",
-                "████████████▒█",
+                "██☼█████████▒█",
                 "████████████>█");
         }
 
