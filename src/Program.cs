@@ -205,7 +205,7 @@ namespace ConsoleApplicationBest
                         bool free = true;
                         int offX = facingRight ? 1 : -1;
                         // Climbing is blocked at the map edge in the facing direction.
-                        if (pX <= 0 && !facingRight || pX >= width - 1 && facingRight != false)
+                        if (pX <= 0 && !facingRight || pX >= width - 1 && facingRight)
                         {
                             free = false;
                         }
